@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public static class ExtensionMethods
+{
+    /// <summary>
+    /// Maps value linearly from the range from1..to1 onto from2..to2, e.g. 5 in 0..10 becomes 50 in
+    /// 0..100. Equal from1 and to1 divide by zero and give infinity or NaN.
+    /// </summary>
+    public static float Remap(this float value, float from1, float to1, float from2, float to2)
+    {
+        return (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+    }
+}

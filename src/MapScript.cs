@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no behaviour.
+/// </summary>
+public class MapScript : MonoBehaviour
+{
+
+}
