@@ -45,7 +45,7 @@ public class GameInitializer : MonoBehaviour
 
     public void SendRandomSeed(int randomSeed)
     {
-        PhotonGameDebugger.IncrementNumberOfMessages("seed");
+        PhotonDebugger.IncrementNumberOfMessages("seed");
         if (!view)
         {
             view = GetComponent<PhotonView>();

@@ -50,7 +50,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
     public TMP_InputField spectateIDField;
     public TMP_Text joinErrorMessage;
 
-    public CanvasManagerScript handler;
+    public LobbyCanvasHandler handler;
     public TrackManagerScript manager;
 
     public RacerLobbyUI racerLobbyUI;
@@ -78,7 +78,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
         //Make sure the client and Master Client are loading into the same scene.
         if (!handler)
         {
-            handler = FindObjectOfType<CanvasManagerScript>();
+            handler = FindObjectOfType<LobbyCanvasHandler>();
         }
         // With this set, a scene the master client loads is loaded by everyone else in the room
         // too.
@@ -98,7 +98,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
     {
         if (!handler)
         {
-            handler = FindObjectOfType<CanvasManagerScript>();
+            handler = FindObjectOfType<LobbyCanvasHandler>();
         }
     }
     #endregion MonoBehaviour CallBack
@@ -419,7 +419,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
     public void ResetMatchStartTime()
     {
         matchStartTime = -1;
-        PhotonGameDebugger.IncrementNumberOfMessages("match start time");
+        PhotonDebugger.IncrementNumberOfMessages("match start time");
         // AllBuffered replays the cancel to players who join later. PhotonNetwork.Time is a
         // double, cast to float here.
         base.photonView.RPC("SetMatchStartTime", RpcTarget.AllBuffered, (float)PhotonNetwork.Time, -1f, false);

@@ -7,11 +7,12 @@ public class LobbyCanvasHandler : MonoBehaviour
     public GameObject lobbyCanvas;
 
     /// <summary>
-    /// Swaps the join panel for the lobby panel; racerCanvas is left unchanged.
+    /// Swaps the join panel for the lobby panel; racerCanvas is shown to racers only.
     /// </summary>
-    public void SetInLobbyCanvasActive()
+    public void SetInLobbyCanvasActive(bool spectating)
     {
         joinCanvas.SetActive(false);
         lobbyCanvas.SetActive(true);
+        racerCanvas.SetActive(!spectating);
     }
 }

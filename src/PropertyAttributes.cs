@@ -37,3 +37,26 @@ public class ColorSelect : PropertyAttribute
         textureArray = arrayOfTextures;
     }
 }
+
+/// <summary>
+/// Shows a field in the inspector without letting it be edited.
+/// </summary>
+public class ReadOnlyAttribute : PropertyAttribute
+{
+}
+
+public class VariableToggle : PropertyAttribute
+{
+    /// <summary>
+    /// Stores the name of the bool that toggles the field and the value given with it, for a property
+    /// drawer to look up.
+    /// </summary>
+    public readonly string variableName = "";
+    public readonly bool variableValue;
+
+    public VariableToggle(string varName, bool varValue)
+    {
+        variableName = varName;
+        variableValue = varValue;
+    }
+}
