@@ -367,9 +367,8 @@ public class GameLauncher : MonoBehaviourPunCallbacks
             _gameVersion = classIDField.text.ToUpper() + "_Esports"; //Version # (Photon) 
         }
         print(_gameVersion);
-        // "_Esports" is 8 characters, so this fails only if the suffix were shorter. It never
-        // catches an empty code.
-        if (_gameVersion.Length < 7)
+        // A typed code of 6 characters or fewer only shows the error and does not connect.
+        if ((joinAsSpectator ? spectateIDField : classIDField).text.Length < 7)
         {
             joinErrorMessage.gameObject.SetActive(true);
         }
@@ -412,7 +411,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
         {
             // Needs AutomaticallySyncScene, set in Awake, to carry the other clients into the same
             // scene.
-            SceneManager.LoadScene(manager.selectedLevel);
+            PhotonNetwork.LoadLevel(manager.selectedLevel);
         }
     }
 

@@ -336,6 +336,12 @@ public class Launcher : MonoBehaviourPunCallbacks
 		}
 	}
 
+	[PunRPC]
+	public void SetMatchStartTime(float startTime)
+	{
+		matchStartTime = startTime;
+	}
+
 	public void ResetMatchStartTime()
 	{
 		matchStartTime = -1f;

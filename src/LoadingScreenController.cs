@@ -180,7 +180,13 @@ public class LoadingScreenController : MonoBehaviour
     // this is simply a quick replacement for PhotonManager
     IEnumerator PhotonLoadScene(string sceneName)
     {
+        yield return StartCoroutine(blackScreen.FadeInAsync());
+
+        PhotonNetwork.LoadLevel(sceneName);
+
         yield return null;
+
+        yield return StartCoroutine(blackScreen.FadeOutAsync());
 
         //photon loads are much quicker than regular scene loads, generally speaking... so we dont bother with another scene
     }
@@ -217,7 +223,7 @@ public class LoadingScreenController : MonoBehaviour
                 PhotonNetwork.AutomaticallySyncScene = true;
             }
 
-            controller.PhotonLoadScene(sceneName);
+            controller.StartCoroutine(controller.PhotonLoadScene(sceneName));
 
             return;
         }

@@ -128,9 +128,14 @@ namespace Photon.Pun
         }
 
         /// <summary>
-        /// Loads the scene; with AutomaticallySyncScene the room's other clients would follow the master.
+        /// Loads the scene; with AutomaticallySyncScene the master client also writes it to the room, for the room's
+        /// other clients to follow.
         /// </summary>
-        public static void LoadLevel(string levelName) => UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
+        public static void LoadLevel(string levelName)
+        {
+            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.SetCustomProperties(new Hashtable { { "curScn", levelName } });
+            UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
+        }
 
         /// <summary>
         /// Copies the prefab added under that resource name; the local player owns its views.
