@@ -7,10 +7,11 @@ public class Explosion : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        StartCoroutine(DestroyAfterLoad());
     }
 
     /// <summary>
-    /// Waits two seconds, then destroys this object; nothing shown here starts this coroutine.
+    /// Waits two seconds, then destroys this object.
     /// </summary>
     IEnumerator DestroyAfterLoad()
     {

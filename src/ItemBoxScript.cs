@@ -15,6 +15,7 @@ public class ItemBoxScript : MonoBehaviourPunCallbacks
     // Start is called before the first frame update
     void Start()
     {
+        innerIcon = transform.GetChild(0);
     }
 
     // Update is called once per frame

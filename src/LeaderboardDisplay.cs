@@ -413,8 +413,7 @@ public class LeaderboardDisplay : MonoBehaviour
         //go through each button
         for (int i = 0; i < buttonList.Count; i++)
         {
-            // Incremented once per slot and again for filled slots, so shown numbers skip values
-            // for already-assigned slots.
+            // Incremented once per slot, so each slot shows its own place number.
             currentPlacement++;
             //get the info for this button
             Button thisButton = buttonIndex[i];
@@ -423,8 +422,6 @@ public class LeaderboardDisplay : MonoBehaviour
             //is there already a kart assigned?
             if (thisButtonInfo.kart)
             {
-                currentPlacement++;
-
                 //we've already done all the checking for this, so just update the place number
                 thisButtonInfo.placeNumber.text = currentPlacement.ToString();
 

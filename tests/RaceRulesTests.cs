@@ -1,0 +1,133 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The rules the race's jobs rest on: one item at a time, one boost at a time, the rocket's walls, track and
+/// lifetime, the mine's arming, and the standings' slots.
+/// </summary>
+public class RaceRulesTests : HostTest
+{
+    [Fact]
+    public void RacerHoldsOneItemUntilItIsUsed()
+    {
+        ItemCanvas canvas = KartRig.RaceScene();
+        var rig = new KartRig("Racer", Vector3.zero);
+        rig.racer.SetActiveItem(-1);
+        Host.Frame();
+
+        canvas.ItemPickUp(rig.racer);
+        Behaviour held = new Behaviour[] { rig.racer.rocket, rig.racer.fakeItem, rig.racer.boost }.Single(item => item.enabled);
+        canvas.ItemPickUp(rig.racer);
+        Assert.Equal(1, new Behaviour[] { rig.racer.rocket, rig.racer.fakeItem, rig.racer.boost }.Count(item => item.enabled));
+
+        Host.PressKey(KeyCode.LeftShift);
+        Host.Run(0.1f);
+        Assert.False(rig.racer.hasItem);
+        Assert.True(held.enabled);
+    }
+
+    [Fact]
+    public void SecondShiftDuringABoostDoesNotStack()
+    {
+        KartRig.RaceScene();
+        var rig = new KartRig("Racer", Vector3.zero);
+        rig.racer.SetActiveItem(2);
+        Host.Frame();
+        Host.PressKey(KeyCode.LeftShift);
+        Host.Run(1.5f);
+
+        Host.PressKey(KeyCode.RightShift);
+        Host.Run(1.6f);
+
+        Assert.Equal(120, rig.kart.acceleration);
+        Assert.False(rig.racer.boost.called);
+    }
+
+    [Fact]
+    public void RocketBouncesOffAWallAndKeepsAboveTheTrack()
+    {
+        KartRig.RaceScene();
+        var rig = new KartRig("Racer", Vector3.zero);
+        rig.flyingRocket.hitMask = 1 << LayerMask.NameToLayer("Wall");
+        rig.flyingRocket.trackMask = 1 << LayerMask.NameToLayer("Track");
+        Box("Track", new Vector3(0, -1, 0), new Vector3(200, 2, 200));
+        Box("Wall", new Vector3(0, 1, 20), new Vector3(40, 6, 1));
+        rig.racer.SetActiveItem(0);
+        Host.Frame();
+
+        Host.PressKey(KeyCode.LeftShift);
+        Host.Run(0.3f);
+
+        ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
+        Assert.True(rocket.transform.forward.z < -0.99f);
+        Assert.True(rocket.transform.position.z < 19.5f);
+        Assert.Equal(1, rocket.transform.position.y, 3);
+    }
+
+    static void Box(string layer, Vector3 center, Vector3 size)
+    {
+        BoxCollider box = new GameObject(layer).AddComponent<BoxCollider>();
+        box.gameObject.layer = LayerMask.NameToLayer(layer);
+        box.transform.position = center;
+        box.size = size;
+    }
+
+    [Fact]
+    public void RocketEndsAfterItsLifetime()
+    {
+        KartRig.RaceScene();
+        var rig = new KartRig("Racer", Vector3.zero);
+        rig.racer.SetActiveItem(0);
+        Host.Frame();
+        Host.PressKey(KeyCode.LeftShift);
+        Host.Frame();
+        ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
+
+        Host.Run(7.4f);
+        Assert.True(rocket);
+        Host.Run(0.2f);
+
+        Assert.False(rocket);
+        Assert.False(rig.racer.rocket.enabled);
+    }
+
+    [Fact]
+    public void MineIsHarmlessUntilArmed()
+    {
+        KartRig.RaceScene();
+        var rig = new KartRig("Racer", Vector3.zero);
+        rig.racer.SetActiveItem(1);
+        Host.Frame();
+        Host.PressKey(KeyCode.LeftShift);
+        Host.Frame();
+        FakeItemBoxScript mine = Object.FindObjectsOfType<FakeItemBoxScript>().Single(f => !f.racer);
+
+        mine.SendMessage("OnTriggerEnter", rig.collider);
+        Host.Frame();
+
+        Assert.Equal(120, rig.kart.acceleration);
+        Assert.True(mine.GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void StandingsNumberEachSlotOnceAndBlankADestroyedKart()
+    {
+        LeaderboardDisplay board = RaceTests.Standings(4);
+        KartController[] karts = Enumerable.Range(0, 3).Select(i => new GameObject("Kart " + i).AddComponent<KartController>()).ToArray();
+        board.gameObject.SetActive(true);
+        Host.Run(0.6f);
+
+        new GameObject("Late Kart").AddComponent<KartController>();
+        Host.Run(0.5f);
+        Assert.Equal(new[] { "1", "2", "3", "4" }, board.buttonIndex.Select(b => RaceTests.Text(b, "Place")));
+
+        Object.Destroy(karts[1].gameObject);
+        Host.Run(0.1f);
+        Button emptied = board.buttonIndex[1];
+        Assert.Equal("No Racer", RaceTests.Text(emptied, "Name"));
+        Assert.Equal("-", RaceTests.Text(emptied, "Place"));
+        Assert.False(emptied.interactable);
+    }
+}
