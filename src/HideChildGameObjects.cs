@@ -23,7 +23,6 @@ public class HideChildGameObjects : MonoBehaviour
 
     void HideYoKids()
     {
-        // Every path sets the flags to None, so as written this never hides any children.
         transform.hideFlags = HideFlags.None;
         if (hidden)
         {
@@ -35,7 +34,7 @@ public class HideChildGameObjects : MonoBehaviour
                     {
                         for (int i = 0; i < transform.childCount; i++)
                         {
-                            transform.GetChild(i).hideFlags = HideFlags.None;
+                            transform.GetChild(i).hideFlags = HideFlags.HideInHierarchy;
                         }
                         return;
                     }

@@ -5,7 +5,7 @@ public class HideLayers : MonoBehaviour
     [HideInInspector] public bool hideLayers = true;
 
     /// <summary>
-    /// Runs on inspector changes in the editor; LockAndHide is empty, so the flag has no effect.
+    /// Runs on inspector changes in the editor.
     /// </summary>
     private void OnValidate()
     {
@@ -15,7 +15,15 @@ public class HideLayers : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Locks and hides the "Level Editor" layer, on which GameInitializer keeps editor objects.
+    /// </summary>
     void LockAndHide()
     {
+#if UNITY_EDITOR
+        int levelEditorLayer = 1 << LayerMask.NameToLayer("Level Editor");
+        UnityEditor.Tools.lockedLayers |= levelEditorLayer;
+        UnityEditor.Tools.visibleLayers &= ~levelEditorLayer;
+#endif
     }
 }
