@@ -67,9 +67,7 @@ public class LobbyRulesTests : HostTest
     public void MasterClosesTheRacerSlotsWhenEightRace()
     {
         var lobby = new LobbyScene();
-        lobby.launcher.classIDField.text = "abc1234";
-        lobby.launcher.Submit(false);
-        Host.Run(0.1f);
+        lobby.JoinAsRacer();
 
         for (int i = 0; i < 7; i++)
         {
@@ -106,12 +104,7 @@ public class LobbyRulesTests : HostTest
     [Fact]
     public void IslandWithoutNineLevelsLogsAndBuildsNothing()
     {
-        GameInitializer island = Make<GameInitializer>("Island");
-        for (int i = 0; i < 8; i++)
-        {
-            island.generator.levels.Add(Host.CreatePrefab("Level " + i));
-        }
-        island.generator.wands.Add(Host.CreatePrefab("Wand"));
+        GameInitializer island = LobbyScene.Island(8);
 
         island.gameObject.SetActive(true);
 
@@ -122,15 +115,9 @@ public class LobbyRulesTests : HostTest
     [Fact]
     public void IslandTakesTestLevelsButNeedsEveryAsset()
     {
-        GameInitializer island = Make<GameInitializer>("Island");
-        for (int i = 0; i < 8; i++)
-        {
-            island.generator.levels.Add(Host.CreatePrefab("Level " + i));
-        }
+        GameInitializer island = LobbyScene.Island(8);
         island.generator.testLevels.Add(Host.CreatePrefab("Test Level"));
-        island.generator.wands.Add(Host.CreatePrefab("Wand"));
-        island.generator.hairStyles.Add(Host.CreatePrefab("Hair"));
-        island.generator.hairColors.Add(new Material());
+        island.generator.playerTextures.Clear();
 
         island.gameObject.SetActive(true);
 

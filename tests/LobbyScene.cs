@@ -56,6 +56,33 @@ public class LobbyScene
         }
     }
 
+    /// <summary>
+    /// Types a class code and presses the racer's join button, then waits for the join.
+    /// </summary>
+    public void JoinAsRacer()
+    {
+        launcher.classIDField.text = "abc1234";
+        launcher.Submit(false);
+        Host.Run(0.1f);
+    }
+
+    /// <summary>
+    /// An island initializer, built inactive, with that many levels and one of each other asset.
+    /// </summary>
+    public static GameInitializer Island(int levels)
+    {
+        GameInitializer island = HostTest.Make<GameInitializer>("Island");
+        for (int i = 0; i < levels; i++)
+        {
+            island.generator.levels.Add(Host.CreatePrefab("Level " + i));
+        }
+        island.generator.wands.Add(Host.CreatePrefab("Wand"));
+        island.generator.hairStyles.Add(Host.CreatePrefab("Hair"));
+        island.generator.hairColors.Add(new Material());
+        island.generator.playerTextures.Add(new Texture());
+        return island;
+    }
+
     public static RoomOptions SlotOptions(bool racerSlot, bool spectatorSlot) => new RoomOptions
     {
         MaxPlayers = 9,

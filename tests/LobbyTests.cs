@@ -75,9 +75,7 @@ public class LobbyTests : HostTest
     public void PlayersEnteringAndLeavingUpdateTheSlots()
     {
         var lobby = new LobbyScene();
-        lobby.launcher.classIDField.text = "ABC1234";
-        lobby.launcher.Submit(false);
-        Host.Run(0.1f);
+        lobby.JoinAsRacer();
         Room room = PhotonNetwork.CurrentRoom;
 
         Player watcher = PhotonCloud.AddPlayer(room, new Hashtable { { "IsSpectator", true } });
@@ -93,9 +91,7 @@ public class LobbyTests : HostTest
     public void MatchCountdownStartsTheSelectedLevelAcrossTheRoom()
     {
         var lobby = new LobbyScene();
-        lobby.launcher.classIDField.text = "ABC1234";
-        lobby.launcher.Submit(false);
-        Host.Run(0.1f);
+        lobby.JoinAsRacer();
 
         float now = (float)PhotonNetwork.Time;
         lobby.launcher.photonView.RPC("SetMatchStartTime", RpcTarget.AllBuffered, now, now + 2.5f, false);
@@ -206,16 +202,8 @@ public class LobbyTests : HostTest
     string[] BuildIsland(int seed)
     {
         Host.Reset();
-        GameInitializer island = Make<GameInitializer>("Island");
+        GameInitializer island = LobbyScene.Island(12);
         island.gameObject.AddComponent<PhotonView>();
-        for (int i = 0; i < 12; i++)
-        {
-            island.generator.levels.Add(Host.CreatePrefab("Level " + i));
-        }
-        island.generator.wands.Add(Host.CreatePrefab("Wand"));
-        island.generator.hairStyles.Add(Host.CreatePrefab("Hair"));
-        island.generator.hairColors.Add(new Material());
-        island.generator.playerTextures.Add(new Texture());
         island.generateLevels = false;
         island.gameObject.SetActive(true);
         island.generateLevels = true;

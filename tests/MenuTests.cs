@@ -57,7 +57,7 @@ public class MenuTests : HostTest
         Assert.False(menu.playerControlsPanel.activeSelf);
         Assert.True(menu.spectatorControlsPanel.activeSelf);
         Assert.Equal("Player Controls", menu.swapControlsButton.GetComponentInChildren<TextMeshProUGUI>().text);
-        Assert.Equal(new Color(1, 135 / 255f, 0, 1).g, menu.swapControlsButton.GetComponent<Button>().image.color.g);
+        Assert.Equal(135 / 255f, menu.swapControlsButton.GetComponent<Button>().image.color.g);
     }
 
     internal static LoginLoader Loader()

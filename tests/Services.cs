@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -25,12 +26,10 @@ public static class Services
         PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
         PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
         {
-            Statistics = Array.ConvertAll(statistics, s => new StatisticUpdate { StatisticName = s.statistic, Value = s.value }).ToList(),
+            Statistics = statistics.Select(s => new StatisticUpdate { StatisticName = s.statistic, Value = s.value }).ToList(),
         }, null, null);
         Host.Frame();
     }
-
-    static System.Collections.Generic.List<T> ToList<T>(this T[] items) => new System.Collections.Generic.List<T>(items);
 
     /// <summary>
     /// Serves the body to one request on 127.0.0.1, which UNITY_WEB_ORIGIN points at, and answers the path asked.

@@ -25,7 +25,6 @@ namespace Photon.Pun
     {
         internal static readonly List<Room> rooms = new List<Room>();
         static string appVersion, region;
-        static int lastViewId;
 
         public static Player LocalPlayer { get; private set; } = new Player();
         public static bool IsConnected { get; private set; }
@@ -45,7 +44,6 @@ namespace Photon.Pun
             CurrentRoom = null;
             SendRate = 30;
             AutomaticallySyncScene = false;
-            lastViewId = 0;
             Host.AddResource("PhotonServerSettings", new ServerSettings { name = "PhotonServerSettings" });
         }
 
@@ -152,7 +150,6 @@ namespace Photon.Pun
             foreach (PhotonView view in Host.Hierarchy(copy).SelectMany(g => g.GetComponents<PhotonView>()))
             {
                 view.owner = LocalPlayer;
-                view.ViewID = ++lastViewId;
             }
             return copy;
         }
@@ -198,8 +195,6 @@ namespace Photon.Pun
     public class PhotonView : MonoBehaviour
     {
         internal Player owner;
-
-        public int ViewID { get; internal set; }
 
         /// <summary>
         /// A view nobody instantiated belongs to the room's master client, or to the local player outside a room.

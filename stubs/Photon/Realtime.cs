@@ -10,11 +10,7 @@ namespace ExitGames.Client.Photon
     /// </summary>
     public class Hashtable : Dictionary<object, object>
     {
-        public new object this[object key]
-        {
-            get { return TryGetValue(key, out object value) ? value : null; }
-            set { base[key] = value; }
-        }
+        public new object this[object key] => TryGetValue(key, out object value) ? value : null;
 
         internal void Merge(Hashtable changes)
         {

@@ -5,17 +5,17 @@ using System.Collections.Generic;
 namespace PlayFab.ClientModels
 {
     public class LoginWithCustomIDRequest { public string CustomId; public bool? CreateAccount; }
-    public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
+    public class LoginResult { }
 
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
-    public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
+    public class UpdateUserTitleDisplayNameResult { }
 
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class UpdatePlayerStatisticsRequest { public List<StatisticUpdate> Statistics; }
     public class UpdatePlayerStatisticsResult { }
 
     public class StatisticValue { public string StatisticName; public int Value; }
-    public class GetPlayerStatisticsRequest { public List<string> StatisticNames; }
+    public class GetPlayerStatisticsRequest { }
     public class GetPlayerStatisticsResult { public List<StatisticValue> Statistics; }
 
     public class UpdateUserDataRequest { public Dictionary<string, string> Data; }
@@ -28,7 +28,7 @@ namespace PlayFab.ClientModels
     public class PlayerProfileViewConstraints { public bool ShowDisplayName; public bool ShowStatistics; }
     public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; public PlayerProfileViewConstraints ProfileConstraints; }
     public class StatisticModel { public string Name; public int Value; }
-    public class PlayerProfileModel { public string PlayerId; public string DisplayName; public List<StatisticModel> Statistics; }
-    public class PlayerLeaderboardEntry { public string PlayFabId; public string DisplayName; public int Position; public int StatValue; public PlayerProfileModel Profile; }
+    public class PlayerProfileModel { public string DisplayName; public List<StatisticModel> Statistics; }
+    public class PlayerLeaderboardEntry { public int Position; public PlayerProfileModel Profile; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
 }

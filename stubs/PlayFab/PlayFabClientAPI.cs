@@ -19,7 +19,7 @@ namespace PlayFab
     {
         class Account
         {
-            public string id, customId, displayName;
+            public string customId, displayName;
             public readonly Dictionary<string, int> statistics = new Dictionary<string, int>();
             public readonly Dictionary<string, string> data = new Dictionary<string, string>();
         }
@@ -60,15 +60,14 @@ namespace PlayFab
             Answer(() =>
             {
                 Account account = accounts.FirstOrDefault(a => a.customId == request.CustomId);
-                bool created = account == null;
-                if (created)
+                if (account == null)
                 {
                     if (request.CreateAccount != true) throw new ArgumentException("User not found");
-                    account = new Account { id = (accounts.Count + 1).ToString("X16"), customId = request.CustomId };
+                    account = new Account { customId = request.CustomId };
                     accounts.Add(account);
                 }
                 player = account;
-                return new LoginResult { PlayFabId = account.id, NewlyCreated = created };
+                return new LoginResult();
             }, resultCallback, errorCallback, false);
         }
 
@@ -77,7 +76,7 @@ namespace PlayFab
             Answer(() =>
             {
                 player.displayName = request.DisplayName;
-                return new UpdateUserTitleDisplayNameResult { DisplayName = request.DisplayName };
+                return new UpdateUserTitleDisplayNameResult();
             }, resultCallback, errorCallback);
         }
 
@@ -94,9 +93,7 @@ namespace PlayFab
         {
             Answer(() => new GetPlayerStatisticsResult
             {
-                Statistics = player.statistics
-                    .Where(s => request.StatisticNames == null || request.StatisticNames.Contains(s.Key))
-                    .Select(s => new StatisticValue { StatisticName = s.Key, Value = s.Value }).ToList(),
+                Statistics = player.statistics.Select(s => new StatisticValue { StatisticName = s.Key, Value = s.Value }).ToList(),
             }, resultCallback, errorCallback);
         }
 
@@ -133,13 +130,9 @@ namespace PlayFab
                 {
                     Leaderboard = ranked.Skip(start).Take(count).Select(a => new PlayerLeaderboardEntry
                     {
-                        PlayFabId = a.id,
-                        DisplayName = a.displayName,
                         Position = ranked.IndexOf(a),
-                        StatValue = a.statistics[request.StatisticName],
                         Profile = new PlayerProfileModel
                         {
-                            PlayerId = a.id,
                             DisplayName = show.ShowDisplayName ? a.displayName : null,
                             Statistics = show.ShowStatistics ? a.statistics.Select(s => new StatisticModel { Name = s.Key, Value = s.Value }).ToList() : new List<StatisticModel>(),
                         },

@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     internal class SceneData
     {
         internal string name;
-        internal int buildIndex;
         internal bool loaded;
     }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.loaded;
 
         public GameObject[] GetRootGameObjects()
@@ -48,9 +46,9 @@ namespace UnityEngine.SceneManagement
             loaded.Clear();
             pending.Clear();
             building = null;
-            prefabScene = new SceneData { name = "Prefabs", buildIndex = -1 };
-            dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
-            active = new SceneData { name = "", buildIndex = -1, loaded = true };
+            prefabScene = new SceneData { name = "Prefabs" };
+            dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
+            active = new SceneData { name = "", loaded = true };
             loaded.Add(active);
         }
 
@@ -106,7 +104,7 @@ namespace UnityEngine.SceneManagement
                 loaded.ToList().ForEach(Unload);
             }
             int index = buildScenes.FindIndex(s => s.name == sceneName);
-            var scene = new SceneData { name = sceneName, buildIndex = index, loaded = true };
+            var scene = new SceneData { name = sceneName, loaded = true };
             loaded.Add(scene);
             if (mode == LoadSceneMode.Single) active = scene;
             building = scene;
