@@ -71,7 +71,7 @@ public class MenuTests : HostTest
     }
 
     [Fact]
-    public void NewerServerVersionShowsTheOldVersionCanvas()
+    public async System.Threading.Tasks.Task NewerServerVersionShowsTheOldVersionCanvas()
     {
         var request = Services.ServeOnce("{\"version\":\"1.2\"}");
         LoginLoader loader = Loader();
@@ -79,7 +79,7 @@ public class MenuTests : HostTest
         loader.gameObject.SetActive(true);
         Services.FramesUntil(() => !loader.loadingCanvas.activeSelf);
 
-        Assert.Equal("/files/rocket-kart-racers-version.json", request.Result);
+        Assert.Equal("/files/rocket-kart-racers-version.json", await request);
         Assert.True(loader.oldVersionCanvas.activeSelf);
         Assert.False(loader.loginCanvas.activeSelf);
 
