@@ -47,6 +47,16 @@ public class KartRig
     }
 
     /// <summary>
+    /// Gives the racer that item, lets it start, and presses Shift for the next frame.
+    /// </summary>
+    public void UseItem(int item)
+    {
+        racer.SetActiveItem(item);
+        Host.Frame();
+        Host.PressKey(KeyCode.LeftShift);
+    }
+
+    /// <summary>
     /// The race scene around the karts: the item canvas and the main camera.
     /// </summary>
     public static ItemCanvas RaceScene()

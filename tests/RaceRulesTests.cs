@@ -33,9 +33,7 @@ public class RaceRulesTests : HostTest
     {
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
-        rig.racer.SetActiveItem(2);
-        Host.Frame();
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(2);
         Host.Run(1.5f);
 
         Host.PressKey(KeyCode.RightShift);
@@ -54,10 +52,7 @@ public class RaceRulesTests : HostTest
         rig.flyingRocket.trackMask = 1 << LayerMask.NameToLayer("Track");
         Box("Track", new Vector3(0, -1, 0), new Vector3(200, 2, 200));
         Box("Wall", new Vector3(0, 1, 20), new Vector3(40, 6, 1));
-        rig.racer.SetActiveItem(0);
-        Host.Frame();
-
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(0);
         Host.Run(0.3f);
 
         ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
@@ -79,9 +74,7 @@ public class RaceRulesTests : HostTest
     {
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
-        rig.racer.SetActiveItem(0);
-        Host.Frame();
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(0);
         Host.Frame();
         ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
 
@@ -98,9 +91,7 @@ public class RaceRulesTests : HostTest
     {
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
-        rig.racer.SetActiveItem(1);
-        Host.Frame();
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(1);
         Host.Frame();
         FakeItemBoxScript mine = Object.FindObjectsOfType<FakeItemBoxScript>().Single(f => !f.racer);
 

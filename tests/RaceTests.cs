@@ -41,10 +41,7 @@ public class RaceTests : HostTest
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
         rig.racer.boost.kart = rig.kart;
-        rig.racer.SetActiveItem(2);
-        Host.Frame();
-
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(2);
         Host.Run(0.1f);
         Assert.Equal(220, rig.kart.acceleration);
         Assert.True(rig.kart.speedBlur.activeSelf);
@@ -62,9 +59,7 @@ public class RaceTests : HostTest
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
         var victim = new KartRig("Victim", new Vector3(0, 0, 10));
-        rig.racer.SetActiveItem(1);
-        Host.Frame();
-        Host.PressKey(KeyCode.RightShift);
+        rig.UseItem(1);
         Host.Run(0.6f);
         FakeItemBoxScript mine = Object.FindObjectsOfType<FakeItemBoxScript>().Single(f => !f.racer);
         Assert.Equal(new Vector3(0, 0.75f, 0), mine.transform.position);
@@ -90,9 +85,7 @@ public class RaceTests : HostTest
         KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
         var victim = new KartRig("Victim", new Vector3(0, 0, 30));
-        rig.racer.SetActiveItem(0);
-        Host.Frame();
-        Host.PressKey(KeyCode.LeftShift);
+        rig.UseItem(0);
         Host.Run(0.6f);
         ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
         Assert.True(rocket.rocketActive);
