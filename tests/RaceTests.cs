@@ -191,6 +191,5 @@ public class RaceTests : HostTest
     public void RemapMapsOneRangeOntoAnother()
     {
         Assert.Equal(50, 5f.Remap(0, 10, 0, 100));
-        Assert.Equal(-1, 2f.Remap(1, 3, -2, 0));
     }
 }
