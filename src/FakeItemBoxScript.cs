@@ -99,9 +99,9 @@ public class FakeItemBoxScript : MonoBehaviourPunCallbacks
         transform.GetChild(0).gameObject.SetActive(false);
         if (PhotonNetwork.IsConnected)
         {
-            // Hides the mine on every client. The copy that runs this also gets the RPC and
-            // schedules its own destroy after 1.5 s.
-            photonView.RPC("DeactivationCall", RpcTarget.All);
+            // Hides the mine on the other clients. This copy hides itself above and is destroyed
+            // at the end of the hit.
+            photonView.RPC("DeactivationCall", RpcTarget.Others);
         }
 
         var rb = kart.transform.parent.Find("Collider").GetComponent<Rigidbody>();

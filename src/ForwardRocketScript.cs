@@ -158,7 +158,7 @@ public class ForwardRocketScript : MonoBehaviourPunCallbacks
 
         if (PhotonNetwork.IsConnected)
         {
-            photonView.RPC("RocketCall", RpcTarget.All);
+            photonView.RPC("RocketCall", RpcTarget.Others);
         }
 
         var rb = kart.transform.parent.Find("Collider").GetComponent<Rigidbody>();

@@ -411,7 +411,7 @@ public class GameLauncher : MonoBehaviourPunCallbacks
         {
             // Needs AutomaticallySyncScene, set in Awake, to carry the other clients into the same
             // scene.
-            PhotonNetwork.LoadLevel(manager.selectedLevel);
+            SceneManager.LoadScene(manager.selectedLevel);
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Photon.Pun;
 using UnityEngine;
 
@@ -47,6 +48,22 @@ public class KartRig
     }
 
     /// <summary>
+    /// The items the racer holds now.
+    /// </summary>
+    public Behaviour[] Held => new Behaviour[] { racer.rocket, racer.fakeItem, racer.boost }.Where(item => item.enabled).ToArray();
+
+    /// <summary>
+    /// Makes the mine and the rocket Photon prefabs, each with a view beside its script, for the items used in a room.
+    /// </summary>
+    public void InRoom()
+    {
+        racer.fakeItem.mine.AddComponent<PhotonView>();
+        flyingRocket.gameObject.AddComponent<PhotonView>();
+        Host.AddResource(racer.fakeItem.mine.name, racer.fakeItem.mine);
+        Host.AddResource(racer.rocket.rocket.name, racer.rocket.rocket);
+    }
+
+    /// <summary>
     /// Gives the racer that item, lets it start, and presses Shift for the next frame.
     /// </summary>
     public void UseItem(int item)
@@ -65,8 +82,10 @@ public class KartRig
         return new GameObject("Item Canvas").AddComponent<ItemCanvas>();
     }
 
+    public static ItemBoxScript ItemBox() => Trigger(new GameObject("Item Box")).AddComponent<ItemBoxScript>();
+
     /// <summary>
-    /// A dropped item: a renderer, a trigger and its icon as the first child.
+    /// A dropped item or an item box: a renderer, a trigger and its icon as the first child.
     /// </summary>
     static GameObject Trigger(GameObject item)
     {

@@ -60,10 +60,10 @@ public class LobbyTests : HostTest
     public void QuickplayJoinsTheSharedVersion()
     {
         var lobby = new LobbyScene();
-        Room shared = PhotonCloud.AddRoom("RKR Random Match", "us", LobbyScene.SlotOptions(true, true));
-        PhotonCloud.AddPlayer(shared, new Hashtable { { "IsSpectator", false } });
 
         lobby.launcher.QuickplaySubmit();
+        Room shared = PhotonCloud.AddRoom(LobbyScene.AppVersion, "us", LobbyScene.SlotOptions(true, true));
+        PhotonCloud.AddPlayer(shared, new Hashtable { { "IsSpectator", false } });
         Host.Run(0.1f);
 
         Assert.Same(shared, PhotonNetwork.CurrentRoom);

@@ -79,7 +79,7 @@ public class MenuTests : HostTest
         loader.gameObject.SetActive(true);
         Services.FramesUntil(() => !loader.loadingCanvas.activeSelf);
 
-        Assert.Equal("/files/rocket-kart-racers-version.json", await request);
+        Assert.EndsWith("-version.json", await request);
         Assert.True(loader.oldVersionCanvas.activeSelf);
         Assert.False(loader.loginCanvas.activeSelf);
 

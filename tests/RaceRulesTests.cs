@@ -1,31 +1,59 @@
 using System.Linq;
+using Photon.Pun;
+using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the race's jobs rest on: one item at a time, one boost at a time, the rocket's walls, track and
-/// lifetime, the mine's arming, and the standings' slots.
+/// The rules the race's jobs rest on: one item at a time, held until it is over, and only for this client's racer;
+/// one boost at a time, the rocket's walls, track and lifetime, the mine's arming, the spin-out in a room, and the
+/// standings' slots.
 /// </summary>
 public class RaceRulesTests : HostTest
 {
     [Fact]
-    public void RacerHoldsOneItemUntilItIsUsed()
+    public void RacerHoldsOneItemUntilItIsOver()
     {
         ItemCanvas canvas = KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
-        rig.racer.SetActiveItem(-1);
         Host.Frame();
 
         canvas.ItemPickUp(rig.racer);
-        Behaviour held = new Behaviour[] { rig.racer.rocket, rig.racer.fakeItem, rig.racer.boost }.Single(item => item.enabled);
+        Behaviour held = rig.Held.Single();
         canvas.ItemPickUp(rig.racer);
-        Assert.Equal(1, new Behaviour[] { rig.racer.rocket, rig.racer.fakeItem, rig.racer.boost }.Count(item => item.enabled));
+        Assert.Equal(new[] { held }, rig.Held);
 
         Host.PressKey(KeyCode.LeftShift);
         Host.Run(0.1f);
+        canvas.ItemPickUp(rig.racer);
+        Host.Run(3.1f);
+        Assert.Empty(rig.Held);
         Assert.False(rig.racer.hasItem);
-        Assert.True(held.enabled);
+
+        canvas.ItemPickUp(rig.racer);
+        Assert.True(rig.racer.hasItem);
+        Assert.Single(rig.Held);
+    }
+
+    [Fact]
+    public void AnotherClientsKartTakingABoxGetsNothingHere()
+    {
+        KartRig.RaceScene();
+        Room room = PhotonCloud.AddRoom(null, null, new RoomOptions());
+        PhotonCloud.AddPlayer(room, null);
+        PhotonNetwork.ConnectUsingSettings();
+        Host.Frame();
+        PhotonNetwork.JoinRandomRoom(null, 0);
+        var other = new KartRig("Other", Vector3.zero);
+        ItemBoxScript box = KartRig.ItemBox();
+        Host.Frame();
+
+        box.SendMessage("OnTriggerEnter", other.collider);
+
+        Assert.False(box.GetComponent<MeshRenderer>().enabled);
+        Assert.False(other.racer.hasItem);
+        Assert.Empty(other.Held);
     }
 
     [Fact]
@@ -100,6 +128,35 @@ public class RaceRulesTests : HostTest
 
         Assert.Equal(120, rig.kart.acceleration);
         Assert.True(mine.GetComponent<MeshRenderer>().enabled);
+    }
+
+    [Fact]
+    public void MineAndRocketInARoomRestoreTheKartAfterTheSpin()
+    {
+        KartRig.RaceScene();
+        JoinNewRoom();
+        var rig = new KartRig("Racer", Vector3.zero);
+        var victim = new KartRig("Victim", new Vector3(0, 0, 10));
+        rig.InRoom();
+
+        rig.UseItem(1);
+        Host.Run(0.6f);
+        FakeItemBoxScript mine = Object.FindObjectsOfType<FakeItemBoxScript>().Single(f => !f.racer);
+        mine.SendMessage("OnTriggerEnter", victim.collider);
+        Host.Run(2);
+        Assert.Equal(120, victim.kart.acceleration);
+        Assert.Equal(2, victim.body.drag);
+        Assert.False(mine);
+
+        rig.UseItem(0);
+        Host.Run(0.6f);
+        ForwardRocketScript rocket = Object.FindObjectsOfType<ForwardRocketScript>().Single(r => !r.racer);
+        GameObject rocketRoot = rocket.transform.parent.gameObject;
+        rocket.SendMessage("OnTriggerEnter", victim.collider);
+        Host.Run(2);
+        Assert.Equal(120, victim.kart.acceleration);
+        Assert.Equal(2, victim.body.drag);
+        Assert.False(rocketRoot);
     }
 
     [Fact]

@@ -16,17 +16,13 @@ public class RaceTests : HostTest
     {
         ItemCanvas canvas = KartRig.RaceScene();
         var rig = new KartRig("Racer", Vector3.zero);
-        var box = new GameObject("Item Box");
-        box.AddComponent<MeshRenderer>();
-        new GameObject("Icon").transform.SetParent(box.transform);
-        box.AddComponent<BoxCollider>();
-        box.AddComponent<ItemBoxScript>();
+        GameObject box = KartRig.ItemBox().gameObject;
         Host.Frame();
 
         box.SendMessage("OnTriggerEnter", rig.collider);
 
         Assert.True(rig.racer.hasItem);
-        Assert.Equal(1, new Behaviour[] { rig.racer.rocket, rig.racer.fakeItem, rig.racer.boost }.Count(item => item.enabled));
+        Assert.Single(rig.Held);
         Assert.False(box.GetComponent<MeshRenderer>().enabled);
         Assert.False(box.GetComponent<Collider>().enabled);
         Host.Run(10);

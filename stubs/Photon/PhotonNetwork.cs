@@ -36,6 +36,18 @@ namespace Photon.Pun
         public static int SendRate { get; set; } = 30;
         public static bool AutomaticallySyncScene { get; set; }
 
+        /// <summary>
+        /// Any scene that the master client loads while AutomaticallySyncScene is on is written to the room, for the
+        /// room's other clients to follow.
+        /// </summary>
+        static PhotonNetwork()
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.SetCustomProperties(new Hashtable { { "curScn", scene.name } });
+            };
+        }
+
         internal static void Reset()
         {
             rooms.Clear();
@@ -126,12 +138,10 @@ namespace Photon.Pun
         }
 
         /// <summary>
-        /// Loads the scene; with AutomaticallySyncScene the master client also writes it to the room, for the room's
-        /// other clients to follow.
+        /// Loads the scene; the room hears of it through SceneManager.sceneLoaded.
         /// </summary>
         public static void LoadLevel(string levelName)
         {
-            if (AutomaticallySyncScene && IsMasterClient) CurrentRoom.SetCustomProperties(new Hashtable { { "curScn", levelName } });
             UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
         }
 

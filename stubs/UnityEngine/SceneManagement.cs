@@ -40,6 +40,11 @@ namespace UnityEngine.SceneManagement
 
         internal static SceneData creationScene => building ?? active;
 
+        /// <summary>
+        /// Raised after a scene has loaded and its objects have woken.
+        /// </summary>
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
         internal static void Reset()
         {
             buildScenes.Clear();
@@ -120,6 +125,7 @@ namespace UnityEngine.SceneManagement
             {
                 Host.Refresh(root);
             }
+            sceneLoaded?.Invoke(new Scene(scene), mode);
         }
 
         public static Scene GetActiveScene() => new Scene(active);
