@@ -14,6 +14,7 @@ public class ErrorLogger : MonoBehaviour
     /// </summary>
     static string path;
     private static Dictionary<string, float> sent;
+    static readonly object fileLock = new object();
 
     private void Awake()
     {
@@ -69,7 +70,11 @@ public class ErrorLogger : MonoBehaviour
 
     static void LogEverywhereICan(string logString, string stackTrace)
     {
-        LogToFileOnSystem(logString, stackTrace);
+        // Threads logging at once take turns, so no write finds the file still open.
+        lock (fileLock)
+        {
+            LogToFileOnSystem(logString, stackTrace);
+        }
     }
 
     /// <summary>

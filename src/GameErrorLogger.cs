@@ -15,6 +15,7 @@ public class GameErrorLogger : MonoBehaviour
     /// </summary>
     private static string path;
     private static Dictionary<string, float> sent;
+    private static readonly object fileLock = new object();
 
     /// <summary>
     /// Path and dictionary are set here, so file logging needs an enabled logger in the scene
@@ -96,7 +97,11 @@ public class GameErrorLogger : MonoBehaviour
     /// <param name="stackTrace"></param>
     private static void LogEverywhereICan(string logString, string stackTrace)
     {
-        LogToFileOnSystem(logString, stackTrace);
+        // Threads logging at once take turns, so no write finds the file still open.
+        lock (fileLock)
+        {
+            LogToFileOnSystem(logString, stackTrace);
+        }
     }
 
     /// <summary>

@@ -271,8 +271,8 @@ public class GameLauncher : MonoBehaviourPunCallbacks
             {
                 UnityEngine.Debug.Log("Player is Racer");
                 // ActorNumber starts at 1, so actor n takes spawn child n-1. Actor numbers above
-                // the number of spots, for example after people rejoin, make GetChild throw.
-                PhotonNetwork.Instantiate("Base Racer", manager.racerSpots.GetChild(PhotonNetwork.LocalPlayer.ActorNumber - 1).position, manager.trackStart.rotation, 0);
+                // the number of spots, for example after people rejoin, wrap round to the first.
+                PhotonNetwork.Instantiate("Base Racer", manager.racerSpots.GetChild((PhotonNetwork.LocalPlayer.ActorNumber - 1) % manager.racerSpots.childCount).position, manager.trackStart.rotation, 0);
             }
             else
             {

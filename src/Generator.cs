@@ -41,8 +41,8 @@ public class Generator
         testLevels.Clear();
         hairColors.Clear();
         playerTextures.Clear();
-        // Clearing prefabObjects drops its references to the lists, so it stays empty until
-        // rebuilt.
+        // prefabObjects is rebuilt from the cleared lists, so it still holds the same instances.
         prefabObjects.Clear();
+        prefabObjects.AddRange(new[] { levels, hairStyles, wands, testLevels });
     }
 }

@@ -47,9 +47,8 @@ public class HideTransforms : MonoBehaviour
                     continue;
                 }
             }
-            // This condition is always true, so the walk also goes into Pivot and Icon children
-            // that were already hidden.
-            if (child.name != "Pivot" || child.name != "Icon")
+            // The walk does not go into Pivot and Icon children that were already hidden.
+            if (child.name != "Pivot" && child.name != "Icon")
             {
                 if (child.childCount > 0)
                 {
@@ -83,7 +82,7 @@ public class HideTransforms : MonoBehaviour
                     continue;
                 }
             }
-            if (child.name != "Pivot" || child.name != "Icon")
+            if (child.name != "Pivot" && child.name != "Icon")
             {
                 if (child.childCount > 0)
                 {

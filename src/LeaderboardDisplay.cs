@@ -113,7 +113,11 @@ public class LeaderboardDisplay : MonoBehaviour
     {
         for (int i = 0; i < buttonIndex.Count; i++)
         {
-            ButtonInfo thisButtonInfo = buttonList[buttonIndex[i]];
+            // Children without a Button, or whose Button failed to initialize, have no entry.
+            if (!buttonIndex[i] || !buttonList.TryGetValue(buttonIndex[i], out ButtonInfo thisButtonInfo))
+            {
+                continue;
+            }
 
             if (!thisButtonInfo.kart)
             {
@@ -179,12 +183,12 @@ public class LeaderboardDisplay : MonoBehaviour
             if (buttonIndex[i])
             {
                 //get the two text elements for each
-                var name = transform.GetChild(i).Find("Name").GetComponent<TextMeshProUGUI>();
-                var place = transform.GetChild(i).Find("Place").GetComponent<TextMeshProUGUI>();
+                var name = transform.GetChild(i).Find("Name")?.GetComponent<TextMeshProUGUI>();
+                var place = transform.GetChild(i).Find("Place")?.GetComponent<TextMeshProUGUI>();
                 var rect = buttonIndex[i].GetComponent<RectTransform>();
 
-                // A button missing either text or its rect is left out of buttonList, and later
-                // lookups by that button will throw.
+                // A button missing either text or its rect is left out of buttonList, and the later
+                // passes skip it.
                 if (name && place && rect)
                 {
                     //set the text to blank to start
@@ -247,7 +251,7 @@ public class LeaderboardDisplay : MonoBehaviour
         {
             int realCount = i + 1;
             Button thisButton = buttonIndex[i];
-            ButtonInfo thisButtonInfo = buttonList[thisButton];
+            ButtonInfo thisButtonInfo = thisButton ? buttonList.GetValueOrDefault(thisButton) : null;
 
             if (thisButtonInfo == null)
             {
@@ -263,17 +267,14 @@ public class LeaderboardDisplay : MonoBehaviour
                         thisButton.interactable = true;
                     }
 
-                    if (SceneManager.GetActiveScene().name == "RKR-Lobby")
+                    if (SceneManager.GetActiveScene().name == "RKR-Lobby" || SceneManager.GetActiveScene().name == "Esports-Lobby")
                     {
-                        if (SceneManager.GetActiveScene().name == "Esports-Lobby")
+                        if (!thisButtonInfo.active)
                         {
-                            if (!thisButtonInfo.active)
-                            {
-                                SetButtonToDefault(thisButton, i);
-                            }
-
-                            continue;
+                            SetButtonToDefault(thisButton, i);
                         }
+
+                        continue;
                     }
 
                     if (!thisButtonInfo.active)
@@ -300,7 +301,8 @@ public class LeaderboardDisplay : MonoBehaviour
                         StartCoroutine(MoveButton(thisButton, thisButtonInfo.goalPosition));
                     }
 
-                    // Once completed, a slot is skipped by later passes and keeps its last place.
+                    // Once completed, a slot is skipped by later passes and keeps its last place until
+                    // its kart is gone.
                     if (thisButtonInfo.kart.complete)
                     {
                         thisButtonInfo.completed = true;
@@ -348,6 +350,7 @@ public class LeaderboardDisplay : MonoBehaviour
         thisButtonInfo.name.text = "No Racer";
         thisButtonInfo.placeNumber.text = "-";
         thisButtonInfo.active = false;
+        thisButtonInfo.completed = false;
 
         thisButtonInfo.goalPosition = GetCorrectScreenPosition(button);
 
@@ -411,13 +414,16 @@ public class LeaderboardDisplay : MonoBehaviour
         kartIndex = reorderedList;
 
         //go through each button
-        for (int i = 0; i < buttonList.Count; i++)
+        for (int i = 0; i < buttonIndex.Count; i++)
         {
             // Incremented once per slot, so each slot shows its own place number.
             currentPlacement++;
             //get the info for this button
             Button thisButton = buttonIndex[i];
-            ButtonInfo thisButtonInfo = buttonList[thisButton];
+            if (!thisButton || !buttonList.TryGetValue(thisButton, out ButtonInfo thisButtonInfo))
+            {
+                continue;
+            }
 
             //is there already a kart assigned?
             if (thisButtonInfo.kart)
@@ -550,7 +556,8 @@ public class LeaderboardDisplay : MonoBehaviour
     }
 
     /// <summary>
-    /// A move requested while one is running is dropped, so the button ends at the earlier target.
+    /// A move requested while one is running is dropped; the running one then moves on to the
+    /// slot's latest goal.
     /// </summary>
     IEnumerator MoveButton(Button button, Vector3 endPosition)
     {
@@ -586,6 +593,11 @@ public class LeaderboardDisplay : MonoBehaviour
         buttonInfo.rectTransform.anchoredPosition = endPosition;
 
         buttonInfo.moving = false;
+
+        if (buttonInfo.goalPosition != endPosition)
+        {
+            StartCoroutine(MoveButton(button, buttonInfo.goalPosition));
+        }
 
         yield return null;
     }

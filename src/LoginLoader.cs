@@ -8,7 +8,8 @@ using UnityEngine.Networking;
 
 /// <summary>
 /// Players who are already logged in skip the version check and load their stats. Everyone else
-/// sees the login screen only if their version is not older than the server's.
+/// sees the login screen only if their version is not older than the server's, or the server's
+/// version cannot be fetched.
 /// </summary>
 public class LoginLoader : MonoBehaviour
 {
@@ -35,8 +36,16 @@ public class LoginLoader : MonoBehaviour
 
     IEnumerator CheckGameVersion()
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://updates.example/files/rocket-kart-racers-version.json");
+        using UnityWebRequest www = UnityWebRequest.Get("https://updates.example/files/rocket-kart-racers-version.json");
         yield return www.SendWebRequest();
+
+        // A version that cannot be fetched does not hold the player back from logging in.
+        if (www.result != UnityWebRequest.Result.Success)
+        {
+            Debug.LogError("Version check failed: " + www.error);
+            SetActiveCanvas(loginCanvas);
+            yield break;
+        }
 
         string JSON = www.downloadHandler.text;
         GameVersion gameVer = JsonUtility.FromJson<GameVersion>(JSON);

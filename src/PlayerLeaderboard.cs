@@ -28,7 +28,7 @@ public class PlayerLeaderboard : MonoBehaviour
     public void GetLeaderboardAroundPlayer(string statisticName)
     {
         // Asking again for the same full statistic name does nothing, so switching to the period
-        // already shown sends no request.
+        // already shown sends no request; a failed request is forgotten, so it can be asked again.
         if(statisticPrefix + statisticName == currentStatisticFullShown)
         {
             return;
@@ -49,7 +49,7 @@ public class PlayerLeaderboard : MonoBehaviour
                 ShowDisplayName = true,
                 ShowStatistics = true
             }
-        }, UpdateLeaderboardAroundPlayer, (PlayFabError error) => { Debug.LogError(error.GenerateErrorReport()); return; });
+        }, UpdateLeaderboardAroundPlayer, (PlayFabError error) => { Debug.LogError(error.GenerateErrorReport()); currentStatisticFullShown = null; return; });
     }
 
     void UpdateLeaderboardAroundPlayer(GetLeaderboardAroundPlayerResult obj)

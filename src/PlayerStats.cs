@@ -41,18 +41,17 @@ public class PlayerStats : MonoBehaviour
     IEnumerator WaitForTimeResults(string trackName, float lapTime, float raceTime)
     {
         CheckBestPlayerTimes(trackName);
-        // If the request fails, recievedTimes is never set, so this loop keeps polling forever.
+        // If the request fails, its error callback stops this wait, and the stored times stay.
         while(!recievedTimes)
             yield return new WaitForSeconds(0.1f);
         recievedTimes = false;
         Vector2 oldTimes = playerTimes;
         playerTimes = Vector2.zero;
-        // A zero on either side means no time, so zero never counts as a best. A kept old time is
-        // cut down to a whole number.
+        // A zero on either side means no time, so zero never counts as a best.
         if(lapTime >= oldTimes.x && lapTime != 0 && oldTimes.x != 0)
         {
             Debug.Log(trackName + " Lap Time Unchanged");
-            lapTime = (int)oldTimes.x;
+            lapTime = oldTimes.x;
         }
         else
         {
@@ -61,7 +60,7 @@ public class PlayerStats : MonoBehaviour
         if(raceTime >= oldTimes.y && raceTime != 0 && oldTimes.y != 0)
         {
             Debug.Log(trackName + " Race Time Unchanged");
-            raceTime = (int)oldTimes.y;
+            raceTime = oldTimes.y;
         }
         else
         {
@@ -93,7 +92,7 @@ public class PlayerStats : MonoBehaviour
         PlayFabClientAPI.GetUserData(
             request,
             GetPlayerTimes,
-            (PlayFabError result) => { Debug.Log("Error on request: " + result.ErrorMessage); return; }
+            (PlayFabError result) => { Debug.Log("Error on request: " + result.ErrorMessage); StopAllCoroutines(); return; }
             );
     }
 

@@ -64,6 +64,24 @@ public class LobbyRulesTests : HostTest
     }
 
     [Fact]
+    public void RacerWhoseActorNumberIsPastTheSpotsIsSpawned()
+    {
+        var lobby = new LobbyScene();
+        Room room = PhotonCloud.AddRoom("ABC1234_Esports", "us", LobbyScene.SlotOptions(true, true));
+        for (int i = 0; i < 8; i++)
+        {
+            Player racer = PhotonCloud.AddPlayer(room, new Hashtable { { "IsSpectator", false } });
+            if (i < 7) PhotonCloud.RemovePlayer(room, racer);
+        }
+
+        lobby.JoinAsRacer();
+
+        Assert.Equal(9, PhotonNetwork.LocalPlayer.ActorNumber);
+        Assert.Equal(lobby.track.racerSpots.GetChild(0).position, LobbyScene.Racer().position);
+        Assert.Equal(2, lobby.launcher.totalPlayers);
+    }
+
+    [Fact]
     public void MasterClosesTheRacerSlotsWhenEightRace()
     {
         var lobby = new LobbyScene();

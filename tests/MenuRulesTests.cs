@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The rules the menus' jobs rest on: the version compare, the first best times, the empty Moodle name, the
-/// leaderboard asked once, and the scenes whose children stay shown.
+/// leaderboard asked once and again after a failure, and the scenes whose children stay shown.
 /// </summary>
 public class MenuRulesTests : HostTest
 {
@@ -19,6 +19,19 @@ public class MenuRulesTests : HostTest
 
         Assert.True(loader.loginCanvas.activeSelf);
         Assert.False(loader.oldVersionCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void UnreachableVersionServerShowsTheLogin()
+    {
+        System.Environment.SetEnvironmentVariable("UNITY_WEB_ORIGIN", "http://127.0.0.1:9");
+        LoginLoader loader = MenuTests.Loader();
+
+        loader.gameObject.SetActive(true);
+        Services.FramesUntil(() => !loader.loadingCanvas.activeSelf);
+
+        Assert.True(loader.loginCanvas.activeSelf);
+        AssertNoExceptions();
     }
 
     [Fact]
@@ -74,6 +87,20 @@ public class MenuRulesTests : HostTest
         Host.Frame();
 
         Assert.Equal("", board.playerList.text);
+    }
+
+    [Fact]
+    public void FailedLeaderboardIsAskedAgain()
+    {
+        PlayerLeaderboard board = MenuTests.Leaderboard();
+        board.GetLeaderboardAroundPlayer("Total Races");
+        Host.Frame();
+        Services.PlayFabPlayer("Ada", ("Total Races", 5));
+
+        board.GetLeaderboardAroundPlayer("Total Races");
+        Host.Frame();
+
+        Assert.Equal("Ada\n", board.playerList.text);
     }
 
     [Theory]

@@ -167,14 +167,14 @@ public class MenuTests : HostTest
     public void BestTimesKeepTheFasterOfStoredAndNew()
     {
         Services.PlayFabPlayer("Ada");
-        PlayfabCloudScriptAPI.UpdateBestTimes("Island", 50, 200);
+        PlayfabCloudScriptAPI.UpdateBestTimes("Island", 50, 200.5f);
         Host.Frame();
 
         StatsSheet().ComparePlayerTimes("Island", 45.5f, 210);
         Host.Run(0.3f);
 
         Assert.Equal(45.5f.ToString(), UserData("Island_bestLapTime"));
-        Assert.Equal("200", UserData("Island_bestRaceTime"));
+        Assert.Equal(200.5f.ToString(), UserData("Island_bestRaceTime"));
     }
 
     internal static PlayerLeaderboard Leaderboard()

@@ -2,13 +2,14 @@ using System.Linq;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The rules the race's jobs rest on: one item at a time, held until it is over, and only for this client's racer;
 /// one boost at a time, the rocket's walls, track and lifetime, the mine's arming, the spin-out in a room, and the
-/// standings' slots.
+/// standings' slots, in a lobby too and among children that are not whole buttons.
 /// </summary>
 public class RaceRulesTests : HostTest
 {
@@ -177,5 +178,43 @@ public class RaceRulesTests : HostTest
         Assert.Equal("No Racer", RaceTests.Text(emptied, "Name"));
         Assert.Equal("-", RaceTests.Text(emptied, "Place"));
         Assert.False(emptied.interactable);
+    }
+
+    [Fact]
+    public void StandingsInALobbyCountDownBySlot()
+    {
+        SceneManager.LoadScene("Esports-Lobby");
+        Host.Frame();
+        LeaderboardDisplay board = RaceTests.Standings(3);
+        new GameObject("Kart 0").AddComponent<KartController>();
+        new GameObject("Kart 1").AddComponent<KartController>();
+
+        board.gameObject.SetActive(true);
+        Host.Run(0.6f);
+
+        Assert.Equal(new[] { "2", "1", "-" }, board.buttonIndex.Select(b => RaceTests.Text(b, "Place")));
+    }
+
+    [Fact]
+    public void StandingsSkipChildrenThatAreNotWholeButtons()
+    {
+        LeaderboardDisplay board = RaceTests.Standings(2);
+        Transform[] whole = { board.transform.GetChild(0), board.transform.GetChild(1) };
+        Make<Image>("Header", board.transform);
+        Make<Button>("Textless Button", board.transform);
+        foreach (Transform button in whole)
+        {
+            button.SetParent(null);
+            button.SetParent(board.transform, false);
+        }
+        new GameObject("Kart 0").AddComponent<KartController>();
+        new GameObject("Kart 1").AddComponent<KartController>();
+
+        board.gameObject.SetActive(true);
+        Host.Run(0.6f);
+
+        Assert.True(Logged("Button #1 failed to initialize. Does it have a Name and Place?"));
+        Assert.Equal(new[] { "Racer", "Racer" }, whole.Select(b => RaceTests.Text(b.GetComponent<Button>(), "Name")));
+        AssertNoExceptions();
     }
 }

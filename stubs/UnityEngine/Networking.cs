@@ -7,14 +7,20 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+
         static readonly HttpClient client = new HttpClient();
         readonly string url;
 
         public UnityWebRequest(string url) { this.url = url; }
 
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
+
+        public Result result { get; private set; }
+
+        public string error { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
@@ -25,10 +31,23 @@ namespace UnityEngine.Networking
             if (!string.IsNullOrEmpty(origin)) target = new Uri(new Uri(origin), target.PathAndQuery);
             return new UnityWebRequestAsyncOperation(Task.Run(async () =>
             {
-                try { downloadHandler.text = await client.GetStringAsync(target); }
-                catch (HttpRequestException e) { Debug.LogError(e.Message); }
+                try
+                {
+                    downloadHandler.text = await client.GetStringAsync(target);
+                    result = Result.Success;
+                }
+                catch (HttpRequestException e)
+                {
+                    error = e.Message;
+                    result = e.StatusCode.HasValue ? Result.ProtocolError : Result.ConnectionError;
+                }
             }));
         }
+
+        /// <summary>
+        /// Nothing native to release here.
+        /// </summary>
+        public void Dispose() { }
     }
 
     public class DownloadHandler

@@ -162,6 +162,7 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => Host.StopCoroutines(c => c.owner == this && c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => Host.StopCoroutines(c => c == routine);
+        public void StopAllCoroutines() => Host.StopCoroutines(c => c.owner == this);
 
         public static void print(object message) => Debug.Log(message);
     }
