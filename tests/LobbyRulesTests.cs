@@ -7,7 +7,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// The rules the lobby's jobs rest on: the code length, the slot flags, the cancel and the island's assets.
+/// The rules the lobby rests on: the code length, the slot flags, the cancel and the island's assets.
 /// </summary>
 public class LobbyRulesTests : HostTest
 {

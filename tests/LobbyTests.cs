@@ -8,7 +8,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// Jobs 1 to 11: the lobby, the rooms and the scenes around them.
+/// The lobby, the rooms and the scenes around them.
 /// </summary>
 public class LobbyTests : HostTest
 {

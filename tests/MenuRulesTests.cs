@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The rules the menus' jobs rest on: the version compare, the first best times, the empty Moodle name, the
+/// The rules the menus rest on: the version compare, the first best times, the empty Moodle name, the
 /// leaderboard asked once and again after a failure, and the scenes whose children stay shown.
 /// </summary>
 public class MenuRulesTests : HostTest

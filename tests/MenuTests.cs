@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 19 to 28: the menus, the options, the PlayFab records, the error log, the page and the editor hiding.
+/// The menus, the options, the PlayFab records, the error log, the page and the editor hiding.
 /// </summary>
 public class MenuTests : HostTest
 {

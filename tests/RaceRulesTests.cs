@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the race's jobs rest on: one item at a time, held until it is over, and only for this client's racer;
+/// The rules the race rests on: one item at a time, held until it is over, and only for this client's racer;
 /// one boost at a time, the rocket's walls, track and lifetime, the mine's arming, the spin-out in a room, and the
 /// standings' slots, in a lobby too and among children that are not whole buttons.
 /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
-/// Jobs 12 to 18: the item boxes, the three items, the spectator standings and the small race scripts.
+/// The item boxes, the three items, the spectator standings and the small race scripts.
 /// </summary>
 public class RaceTests : HostTest
 {
