@@ -109,9 +109,9 @@ public class FakeItemBoxScript : MonoBehaviourPunCallbacks
         // back to 2 and 120 afterwards.
         rb.drag = 5;
 
-        BoostRocketScript k = kart.transform.parent.GetComponent<BoostRocketScript>();
-        k.CullBoost(); 
-        k.called = false;
+        BoostRocketScript boost = kart.transform.parent.GetComponent<BoostRocketScript>();
+        boost.CullBoost(); 
+        boost.called = false;
         kart.acceleration = 10;
 
         kart.transform.GetChild(0).GetChild(0).DOPunchPosition(transform.up * .3f, .3f, 5, 1);

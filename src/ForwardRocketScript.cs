@@ -165,9 +165,9 @@ public class ForwardRocketScript : MonoBehaviourPunCallbacks
         // The same spin-out sequence as FakeItemBoxScript.MineHit, but without the punch tween.
         rb.drag = 5;
 
-        BoostRocketScript k = kart.transform.parent.GetComponent<BoostRocketScript>();
-        k.CullBoost();
-        k.called = false;
+        BoostRocketScript boost = kart.transform.parent.GetComponent<BoostRocketScript>();
+        boost.CullBoost();
+        boost.called = false;
         kart.acceleration = 10;
 
         GameObject kartModel = kart.transform.GetChild(0).GetChild(0).Find("PlaceHolder").GetChild(0).gameObject;

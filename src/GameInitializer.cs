@@ -120,10 +120,10 @@ public class GameInitializer : MonoBehaviour
     {
         for (int i = 0; i < 9; i++)
         {
-            var test = Instantiate(generator.levels[indexes[i]], levelLocations[i], Quaternion.Euler(Vector3.zero), transform);
+            var level = Instantiate(generator.levels[indexes[i]], levelLocations[i], Quaternion.Euler(Vector3.zero), transform);
 
 
-            SetLayerAndTagRecursively(test, "Environment");
+            SetLayerAndTagRecursively(level, "Environment");
         }
 
         transform.position = new Vector3(-10, 0, -10);

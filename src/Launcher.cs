@@ -370,10 +370,10 @@ public class Launcher : MonoBehaviourPunCallbacks
 	/// </summary>
 	IEnumerator SpectatePlayersAfterTheyLoad()
 	{
-		GameObject[] gorcs = GameObject.FindGameObjectsWithTag("Player");
-		while(gorcs.Length == 0)
+		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
+		while(players.Length == 0)
 		{
-			gorcs = GameObject.FindGameObjectsWithTag("Player");
+			players = GameObject.FindGameObjectsWithTag("Player");
 			yield return null;
 		}
 	}
