@@ -83,17 +83,15 @@ public class ErrorLogger : MonoBehaviour
     /// </summary>
     static bool CanISendToServer(string stackTrace)
     {
-        var ret = true;
-
         RemoveOldSends();
 
         foreach (var s in sent)
         {
             if (s.Key == stackTrace)
-                return ret = false;
+                return false;
         }
 
-        return ret;
+        return true;
     }
 
     static void RemoveOldSends()

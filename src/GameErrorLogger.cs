@@ -110,18 +110,16 @@ public class GameErrorLogger : MonoBehaviour
     /// </summary>
     private static bool CanISendToServer(string stackTrace)
     {
-        var canIReturn = true;
-
         RemoveOldSends();
         foreach (var item in sent)
         {
             if (item.Key == stackTrace)
             {
-                return canIReturn = false;
+                return false;
             }
         }
 
-        return canIReturn;
+        return true;
     }
 
     private static void RemoveOldSends()
